@@ -4,7 +4,7 @@ namespace Valmebex.Logger.XiLog.HW
     using System.Text;
     using Valmebex.Logger;
     using Valmebex.Utilities;
-    using PrimeWorks.CommonLib;
+    using DalleRex.CommonLib;
 
     /// <summary>
     /// Communication and export settings for the logger link, held in memory and persisted through

@@ -334,7 +334,7 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 
 					// A disabled channel is sent as NO_SENSOR, and none of its values are filled
 					// in.
-					cfg.SensorType = (Enabled) ? s.SensorType.Value() : AnalogueSensorType.AnalogueType.NO_SENSOR;
+					cfg.SensorType = (Enabled) ? (AnalogueSensorType.AnalogueType)s.SensorType.Value() : AnalogueSensorType.AnalogueType.NO_SENSOR;
 
 					if (Enabled)
 					{

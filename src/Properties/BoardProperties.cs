@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using PrimeWorks.CommonData;
+using DalleRex.CommonData;
 
 namespace Valmebex.Logger.XiLog.HW.Properties
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Xml;
-using PrimeWorks.CommonData;
+using DalleRex.CommonData;
 using Valmebex.Logger.XiLog.HW.Sensors;
 using Valmebex.Logger.XiLog.HW.Utilities;
 

@@ -5,8 +5,7 @@ using System.Windows.Forms;
 using Valmebex.Logger;
 using Valmebex.Logger.Text;
 using Valmebex.Logger.XiLog.HW.Sensors;
-using Valmebex.Logger.XiLog.HW.Enums;
-using PrimeWorks.CommonData;
+using DalleRex.CommonData;
 using Valmebex.Logger.XiLog.HW.Utilities;
 using Valmebex.Logger.XiLog.HW.Args;
 

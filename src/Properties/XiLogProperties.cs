@@ -8,7 +8,6 @@ using DalleRex.CommonData;
 using DalleRex.CommonLib;
 
 using Valmebex.Logger.Text;
-using Valmebex.Logger.SMS;
 using Valmebex.Logger.XiLog.HW.Args;
 
 namespace	Valmebex.Logger.XiLog.HW.Properties

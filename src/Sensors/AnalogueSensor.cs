@@ -1,7 +1,7 @@
 namespace Valmebex.Logger.XiLog.HW.Sensors
 {
     using System;
-    using PrimeWorks.CommonData;
+    using DalleRex.CommonData;
     using Valmebex.Logger;
     using Valmebex.Logger.XiLog.HW;
     using Valmebex.Logger.XiLog.HW.Utilities;

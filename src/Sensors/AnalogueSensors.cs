@@ -1,9 +1,9 @@
 using Valmebex.Logger.XiLog.HW.Utilities;
-using PrimeWorks.CommonData;
+using DalleRex.CommonData;
 namespace Valmebex.Logger.XiLog.HW.Sensors
 {
     using System;
-    using PrimeWorks.CommonData;
+    using DalleRex.CommonData;
 
     /// <summary>
     /// Analogue sensor collection

@@ -89,13 +89,13 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
                 new DigitalSensor(Socam_MeineckeOD06, "Socam/Meinecke OD06", DigitalSensorType.DigitalType.SENSOR_TYPE_1, true, false, new[] {1f, 10, 100, 0, 0, 0, 0}, 10),
                 new DigitalSensor(SchlumbergerCybleHF, "Schlumberger Cyble HF (5 wire)", DigitalSensorType.DigitalType.SENSOR_TYPE_8, true, false, new[] {0.1f, 1, 10, 100, 1000, 0, 0}, 10),
                 new DigitalSensor(SchlumbergerCybleLF, "Schlumberger Cyble LF (2&3 wire)", DigitalSensorType.DigitalType.SENSOR_TYPE_1, false, false, new[] {0.25f, 2.5f, 25, 250, 2500, 0, 0}, 10),
-                new DigitalSensor(KentCombinationMeter, "Kent Combination Meter", DigitalSensorType.DigitalType.SENSOR_TYPE_6, false, true, new[] {0.1f, 1, 10, 100, 0, 0, 0}, 10, PrimeWorks.CommonData.LoggingFunctionEnum.logging_function_standard_1min),
-                new DigitalSensor(CombinationMeter, "Combination Meter", DigitalSensorType.DigitalType.SENSOR_TYPE_2, true, false, new[] {0.1f, 1, 10, 100, 0, 0, 0}, 10, PrimeWorks.CommonData.LoggingFunctionEnum.logging_function_standard_1min),
+                new DigitalSensor(KentCombinationMeter, "Kent Combination Meter", DigitalSensorType.DigitalType.SENSOR_TYPE_6, false, true, new[] {0.1f, 1, 10, 100, 0, 0, 0}, 10, DalleRex.CommonData.LoggingFunctionEnum.logging_function_standard_1min),
+                new DigitalSensor(CombinationMeter, "Combination Meter", DigitalSensorType.DigitalType.SENSOR_TYPE_2, true, false, new[] {0.1f, 1, 10, 100, 0, 0, 0}, 10, DalleRex.CommonData.LoggingFunctionEnum.logging_function_standard_1min),
                 new DigitalSensor(RadcomPD100, "Radcom PD100", DigitalSensorType.DigitalType.SENSOR_TYPE_1, true, false, new[] {0.1f, 1, 10, 0, 0, 0, 0}, 10),
                 new DigitalSensor(Aquamaster, "Aquamaster", DigitalSensorType.DigitalType.SENSOR_TYPE_2, false, true, new[] {1f, 10, 100, 0, 0, 0, 0}, 10),
                 new DigitalSensor(Socam_MeineckeOD07_24V, "Socam/Meinecke OD 07-24V", DigitalSensorType.DigitalType.SENSOR_TYPE_2, true, false, new[] {1f, 10, 100, 0, 0, 0, 0}, 10),
                 new DigitalSensor(InvensysHRIPulseUnit, "Invensys HRI Pulse Unit", DigitalSensorType.DigitalType.SENSOR_TYPE_1, true, false, new[] {1f, 10, 100, 0, 0, 0, 0}, 10),
-                new DigitalSensor(RainGauge, "Rain Gauge", DigitalSensorType.DigitalType.SENSOR_TYPE_1, false, false, new[] {0.1f, 0.2f, 0.5f, 0, 0, 0, 0}, 10, PrimeWorks.CommonData.LoggingFunctionEnum.logging_function_rain_2min_rain_hr),
+                new DigitalSensor(RainGauge, "Rain Gauge", DigitalSensorType.DigitalType.SENSOR_TYPE_1, false, false, new[] {0.1f, 0.2f, 0.5f, 0, 0, 0, 0}, 10, DalleRex.CommonData.LoggingFunctionEnum.logging_function_rain_2min_rain_hr),
                 new DigitalSensor(SiemensMagMeter, "Siemens Mag Meter", DigitalSensorType.DigitalType.SENSOR_TYPE_2, false, true, new[] {1f, 10, 100, 1000, 0, 0, 0}, 10),
                 new DigitalSensor(PrimeProbe2, "PrimeProbe 2", DigitalSensorType.DigitalType.SENSOR_TYPE_2, false, true, new[] {1f, 10, 100, 0, 0, 0, 0}, 10),
                 new DigitalSensor(Kent_PR7, "Kent PR7", DigitalSensorType.DigitalType.SENSOR_TYPE_8, true, false, new[] {1f, 0, 0, 0, 0, 0, 0}, 10),
@@ -145,7 +145,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
             // Create a custom sensor
             var s = new DigitalSensor();
             s.Name = XiLogRes.GetResourceString("srCustom");
-            s.DefLoggingFunction = PrimeWorks.CommonData.LoggingFunctionEnum.logging_function_standard_1min;
+            s.DefLoggingFunction = DalleRex.CommonData.LoggingFunctionEnum.logging_function_standard_1min;
             s.Index = Custom;
             // The default of 10 matches the default given to every table entry.
             s.DefaultFCal = 10;

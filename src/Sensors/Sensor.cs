@@ -2,7 +2,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
 {
     using System;
     using Valmebex.Logger;
-    using PrimeWorks.CommonData;
+    using DalleRex.CommonData;
     using Valmebex.Logger.XiLog.HW;
     using Valmebex.Logger.XiLog.HW.Utilities;
 

@@ -3,7 +3,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
     using System;
     using System.Collections;
     using Valmebex.Logger;
-    using PrimeWorks.CommonData;
+    using DalleRex.CommonData;
     using Valmebex.Logger.XiLog.HW.Utilities;
 
     /// <summary>
