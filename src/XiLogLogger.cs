@@ -638,10 +638,6 @@ namespace Valmebex.Logger.XiLog.HW
                     err = null;
                     if (returnCode)
                     {
-                        // The logger type is rebuilt from the description only after a successful
-                        // connect. The description getter throws on serial until the logger
-                        // information has been received.
-                        m_LoggerType = new LoggerType(((ILogger)this).LoggerDescription);
                         CheckAwake = false ;
                         connected = true;
                         break;
@@ -724,7 +720,9 @@ namespace Valmebex.Logger.XiLog.HW
                         {
                             // The build options come from a word in device memory, and
                             // m_LoggerType takes them as packed flags. HasInternalTransducer and
-                            // Is8BitA2DOnly then read from these flags.
+                            // Is8BitA2DOnly then read from these flags. The type itself is rebuilt
+                            // from the description first, so the flags are kept on the new type.
+                            m_LoggerType = new LoggerType(((ILogger)this).LoggerDescription);
                             m_LoggerType.PackedValues =
                                 ReadEEWord(BoardProperties.BoardType.Ignore,
                                            XiLogEEMemoryLocations.HardwareBuildOptions);
@@ -1513,7 +1511,7 @@ namespace Valmebex.Logger.XiLog.HW
                 object p = GetResponse(XiLogLoggerCmdFlags.FlashFiringTable);
                 if (p != null)
                 {
-                    return p as string;
+                    return string.Join(",", ((Args.FlashFiringEventArgs)p).Values);
                 }
             }
             return null;

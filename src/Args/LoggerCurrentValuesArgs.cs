@@ -90,9 +90,8 @@ namespace Valmebex.Logger.XiLog.HW.Args
 		{
 			get
 			{
-				// This unit is looked up under "SIGNAL STRENGTH", but ParseResponse stores the
-				// unit under GSM.
-				return GetDataUnitString("SIGNAL STRENGTH");
+				// ParseResponse stores the signal strength unit under GSM.
+				return GetDataUnitString(M_GSM);
 			}
 		}
 
