@@ -73,13 +73,13 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 
         /// <summary>
         /// Must be called before Upload: it stores the logger and the loggable date range. It
-        /// throws if the logger returns fewer than two dates.
+        /// throws if the logger returns no dates or fewer than two.
         /// </summary>
         public void Init(XiLogLogger a_objLogger)
         {
             a_objLogger.CheckConnected();
             DateTime[] dates = a_objLogger.GetLogDateRange();
-            if (dates.Length < 2)
+            if (dates == null || dates.Length < 2)
             {
                 throw new Exception(XiLogLogger.GetResourceString("srErrLogDateRange"));
             }
@@ -167,13 +167,7 @@ namespace Valmebex.Logger.XiLog.HW.Properties
                         {
                             if (Cancel)
                             {
-                                if (evtUploadComplete != null)
-                                {
-                                    evtUploadComplete();
-                                }
-                                // On cancel, evtUploadComplete is raised here and then again in
-                                // the finally block, so handlers see it twice for a cancelled
-                                // upload.
+                                // evtUploadComplete is raised once, in the finally block.
                                 return;
                             }
 
