@@ -83,7 +83,7 @@ namespace Valmebex.Logger.Text
         /// </summary>
         protected bool SendCommand(string strCommand, string strName, TextLoggerCommandFlags eFlag, bool bWaitForResponse)
         {
-            if (bWaitForResponse) return SendCommand(strCommand, eFlag);
+            if (bWaitForResponse) return SendCommand(strCommand, (Enum)eFlag);
             return Send(strCommand);
         }
 
