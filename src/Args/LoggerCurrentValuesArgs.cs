@@ -250,7 +250,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 				{
 					if(strvalues.Length == 1)
 					{
-						if(bPressure)
+						if(!bPressure)
 						{
 							ret[1] = strvalues[0];
 							ret[2] = "";
@@ -281,7 +281,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 				Exception ex = new Exception("Not enough values returned from logger");
 				throw ex;
 			}
-			if(bPressure)
+			if(!bPressure)
 			{
 				ret[1] = strvalues[0];
 				ret[2] = "";
