@@ -17,7 +17,7 @@ namespace Valmebex.Logger.XiLog.HW.Tests
         public const int Port = 7;
 
         public const string Identity =
-            "ID => !ID=XiLog+ 1D1A,SN1234,2.5,3.9,20\n" +
+            "ID => !ID=XiLog 1A1D,SN1234,2.5,3.9,20\n" +
             "RE=0040,2 => !RE=0300\n";
 
         static StandIn()

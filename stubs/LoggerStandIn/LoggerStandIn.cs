@@ -65,6 +65,11 @@ namespace Valmebex.StandIn
         public List<string> Commands { get { return m_Commands; } }
 
         /// <summary>
+        /// How many wake-ups ("##") arrived.
+        /// </summary>
+        public int WakeUps { get; private set; }
+
+        /// <summary>
         /// A RAM page of the memory image (64 KB).
         /// </summary>
         public byte[] Ram(int iPage)
@@ -80,7 +85,11 @@ namespace Valmebex.StandIn
         {
             if (!strLine.StartsWith("#")) return null;
             string cmd = strLine.Substring(1);
-            if (cmd == "#") return "##";
+            if (cmd == "#")
+            {
+                WakeUps++;
+                return "##";
+            }
             m_Commands.Add(cmd);
             int iEquals = cmd.IndexOf('=');
             if (iEquals < 0 && m_Stored.ContainsKey(cmd)) return "!" + cmd + "=" + m_Stored[cmd];
