@@ -617,9 +617,6 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 				strErrorMsg += "\r\n";
 			}
 
-			// The message is emptied here, so the missing-logging-function text added above never
-			// reaches the caller.
-			strErrorMsg = string.Empty;
 			// Thresholds are checked only when the event set is dirty.
 			if (Events.DailyEvents.IsDirty && !Events.DailyEvents.Validate())
 			{
