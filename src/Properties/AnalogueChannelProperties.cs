@@ -402,20 +402,21 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 		{
 			XmlHelper helper = new XmlHelper(doc);
 
-			// The sensor type is applied before BaseLoadXml. The four values are applied after it,
-			// so they override whatever the base load sets.
+			// The base load reapplies the sensor's defaults, so the saved values are applied after
+			// it and override them.
+			BaseLoadXml(e, doc);
+
 			AnalogueSensorType aSensorType = AnalogueSensorTypes.LookUp(helper.GetItemInt(e, "SensorType"));
 			if (aSensorType != null)
 			{
 				(SensorType as AnalogueSensorType).Copy(aSensorType);
 			}
 
-			BaseLoadXml(e, doc);
-
 			BaseValue = helper.GetItemFloat(e, "BaseValue");
 			ZeroOffset = helper.GetItemFloat(e, "ZeroOffset");
 			Span = helper.GetItemFloat(e, "Span");
 			Sensitivity = helper.GetItemFloat(e, "Sensitivity");
+			ClearDirtyFlags();
 		}
 
 		public override void SaveXml(XmlElement e, XmlDocument doc)

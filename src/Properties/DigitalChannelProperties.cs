@@ -135,7 +135,7 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 
 			// Pulse channels offer only raw values, so an unrecognised or empty description falls
 			// back to that.
-			if(LoggingFunction == LoggingFunctionEnum.NONE)
+			if(LoggingFunction == LoggingFunctionEnum.Unspecified)
 				LoggingFunction = LoggingFunctionEnum.RAW_VALUES;
 
             // FCAL does not belong to sensor above, because sensor index and type will not change between reads/writes.
@@ -278,6 +278,9 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 		{
 			XmlHelper helper = new XmlHelper(doc);
 
+			// The base load reapplies the sensor's defaults, so the saved values are read after it.
+			BaseLoadXml(e, doc);
+
 			FlowTotal = helper.GetItemInt(e, "FlowTotal");
 			AuxPower = helper.GetItemBool(e, "ExternalPower");
 			VoltageDoubler = helper.GetItemBool(e, "VoltageDoubler");
@@ -285,12 +288,9 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 			if(type != null)
 				((DigitalSensorType)SensorType).Copy(type);
 
-			// FCAL is read after the base load so the saved factors are the ones kept.
-			BaseLoadXml(e, doc);
-
 			FCAL_A = (float)helper.GetItemDouble(e, "FCAL_A");
 			FCAL_B = (float)helper.GetItemDouble(e, "FCAL_B");
-
+			ClearDirtyFlags();
 		}
 
 		public override void SaveXml(System.Xml.XmlElement e, System.Xml.XmlDocument doc)
