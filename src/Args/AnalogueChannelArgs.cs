@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using DalleRex.CommonData;
 using Valmebex.Logger.Text;
 using Valmebex.Logger.XiLog.HW.Sensors;
@@ -121,37 +120,23 @@ namespace Valmebex.Logger.XiLog.HW.Args
         {
             string[] fields = new string[]
             {
-                m_SensorType.HasValue ? ((int)m_SensorType.Value).ToString(CultureInfo.InvariantCulture) : "",
-                m_SensorIndex.HasValue ? m_SensorIndex.Value.ToString(CultureInfo.InvariantCulture) : "",
-                m_UnitIndex.HasValue ? m_UnitIndex.Value.ToString(CultureInfo.InvariantCulture) : "",
-                FloatText(m_BaseValue),
-                FloatText(m_ZeroOffset),
-                FloatText(m_Span),
-                FloatText(m_Sensitivity),
+                ChannelParameters.Text((int?)m_SensorType),
+                ChannelParameters.Text(m_SensorIndex),
+                ChannelParameters.Text(m_UnitIndex),
+                ChannelParameters.Text(m_BaseValue),
+                ChannelParameters.Text(m_ZeroOffset),
+                ChannelParameters.Text(m_Span),
+                ChannelParameters.Text(m_Sensitivity),
                 (m_ChannelDescription != null) ? "\"" + m_ChannelDescription + "\"" : "",
-                m_SMSReportFlag.HasValue ? (m_SMSReportFlag.Value ? "1" : "0") : "",
+                ChannelParameters.Text(m_SMSReportFlag),
                 m_ChannelDescriptionIndex ?? ""
             };
 
-            if (string.Join("", fields).Length == 0)
-                return "";
-            return string.Join(",", fields);
+            return ChannelParameters.Join(fields);
         }
 
-        private static string FloatText(float? value)
-        {
-            return value.HasValue ? value.Value.ToString("R", CultureInfo.InvariantCulture) : "";
-        }
 
-        private static float ParseFloat(string s)
-        {
-            return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
-        }
 
-        private static int ParseInt(string s)
-        {
-            return int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
-        }
 
         #region ILoggerResponseEventArgs Members
 
@@ -174,18 +159,18 @@ namespace Valmebex.Logger.XiLog.HW.Args
 
                 switch (i)
                 {
-                    case 0: m_SensorType = (AnalogueSensorType.AnalogueType)ParseInt(s); break;
-                    case 1: m_SensorIndex = ParseInt(s); break;
+                    case 0: m_SensorType = (AnalogueSensorType.AnalogueType)ChannelParameters.ParseInt(s); break;
+                    case 1: m_SensorIndex = ChannelParameters.ParseInt(s); break;
                     case 2:
-                        m_UnitIndex = ParseInt(s);
+                        m_UnitIndex = ChannelParameters.ParseInt(s);
                         m_Units = DataUnits.LookUp(m_UnitIndex.Value);
                         break;
-                    case 3: m_BaseValue = ParseFloat(s); break;
-                    case 4: m_ZeroOffset = ParseFloat(s); break;
-                    case 5: m_Span = ParseFloat(s); break;
-                    case 6: m_Sensitivity = ParseFloat(s); break;
+                    case 3: m_BaseValue = ChannelParameters.ParseFloat(s); break;
+                    case 4: m_ZeroOffset = ChannelParameters.ParseFloat(s); break;
+                    case 5: m_Span = ChannelParameters.ParseFloat(s); break;
+                    case 6: m_Sensitivity = ChannelParameters.ParseFloat(s); break;
                     case 7: m_ChannelDescription = s; break;
-                    case 8: m_SMSReportFlag = ParseInt(s) != 0; break;
+                    case 8: m_SMSReportFlag = ChannelParameters.ParseInt(s) != 0; break;
                     case 9: m_ChannelDescriptionIndex = s; break;
                 }
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using DalleRex.CommonData;
 using Valmebex.Logger.Text;
 
@@ -103,41 +102,24 @@ namespace Valmebex.Logger.XiLog.HW.Args
         {
             string[] fields = new string[]
             {
-                m_SensorType.HasValue ? m_SensorType.Value.ToString(CultureInfo.InvariantCulture) : "",
-                m_SensorIndex.HasValue ? m_SensorIndex.Value.ToString(CultureInfo.InvariantCulture) : "",
-                BoolText(m_ExternalPower),
-                BoolText(m_VoltageDoubler),
-                FloatText(m_FCALA),
-                FloatText(m_FCALB),
-                (m_Units != null) ? m_Units.Index.ToString(CultureInfo.InvariantCulture) : "",
+                ChannelParameters.Text(m_SensorType),
+                ChannelParameters.Text(m_SensorIndex),
+                ChannelParameters.Text(m_ExternalPower),
+                ChannelParameters.Text(m_VoltageDoubler),
+                ChannelParameters.Text(m_FCALA),
+                ChannelParameters.Text(m_FCALB),
+                ChannelParameters.Text(m_Units == null ? (int?)null : m_Units.Index),
                 (m_ChannelDescription != null) ? "\"" + m_ChannelDescription + "\"" : "",
-                BoolText(m_SMSReportFlag)
+                ChannelParameters.Text(m_SMSReportFlag)
             };
 
-            if (string.Join("", fields).Length == 0)
-                return "";
-            return "=" + string.Join(",", fields);
+            string strParameters = ChannelParameters.Join(fields);
+            return strParameters.Length == 0 ? "" : "=" + strParameters;
         }
 
-        private static string BoolText(bool? value)
-        {
-            return value.HasValue ? (value.Value ? "1" : "0") : "";
-        }
 
-        private static string FloatText(float? value)
-        {
-            return value.HasValue ? value.Value.ToString("R", CultureInfo.InvariantCulture) : "";
-        }
 
-        private static int ParseInt(string s)
-        {
-            return int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
-        }
 
-        private static float ParseFloat(string s)
-        {
-            return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
-        }
 
         #region ILoggerResponseEventArgs Members
 
@@ -160,15 +142,15 @@ namespace Valmebex.Logger.XiLog.HW.Args
 
                 switch (i)
                 {
-                    case 0: m_SensorType = ParseInt(s); break;
-                    case 1: m_SensorIndex = ParseInt(s); break;
-                    case 2: m_ExternalPower = ParseInt(s) != 0; break;
-                    case 3: m_VoltageDoubler = ParseInt(s) != 0; break;
-                    case 4: m_FCALA = ParseFloat(s); break;
-                    case 5: m_FCALB = ParseFloat(s); break;
-                    case 6: m_Units = DataUnits.LookUp(ParseInt(s)); break;
+                    case 0: m_SensorType = ChannelParameters.ParseInt(s); break;
+                    case 1: m_SensorIndex = ChannelParameters.ParseInt(s); break;
+                    case 2: m_ExternalPower = ChannelParameters.ParseInt(s) != 0; break;
+                    case 3: m_VoltageDoubler = ChannelParameters.ParseInt(s) != 0; break;
+                    case 4: m_FCALA = ChannelParameters.ParseFloat(s); break;
+                    case 5: m_FCALB = ChannelParameters.ParseFloat(s); break;
+                    case 6: m_Units = DataUnits.LookUp(ChannelParameters.ParseInt(s)); break;
                     case 7: m_ChannelDescription = s; break;
-                    case 8: m_SMSReportFlag = ParseInt(s) != 0; break;
+                    case 8: m_SMSReportFlag = ChannelParameters.ParseInt(s) != 0; break;
                 }
             }
             return true;
