@@ -1146,6 +1146,8 @@ namespace Valmebex.Logger.XiLog.HW
         public int SetAutoCalibration(BoardProperties.BoardType eBoardNum)
         {
             int autoCalibration = -1;
+            // Units at software 3.1 or earlier do not take a board selection.
+            if (IsSoftwareVersion3Pt1OrEarlier) eBoardNum = BoardProperties.BoardType.Ignore;
 
             if (SendCommand(LoggerCmd.GetQueryAutoCalibrationCommand(eBoardNum), XiLogLoggerCmdFlags.AutoCalibration))
                 autoCalibration = ((AnalogueCountsResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AutoCalibration)).LastResponseEventArgs).Value;

@@ -126,20 +126,19 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             Assert.Equal(new[] { "FT1=2000", "FT1", "BFV=3.4,3.1", "BFV", "MBC", "ABC", "MTT=08:30,1", "MTT" }, device.Commands.GetRange(2, 8));
         }
 
-        // Units at 3.1 or earlier read the analogue value through ACAL and calibrate only on a positive count.
+        // Units at 3.1 or earlier read the analogue value through ACAL, without a board suffix, and calibrate only on a positive count.
         [Theory]
-        [InlineData("3.9", 300, 512, true, "AVAL1")]
-        [InlineData("3.9", 0, 512, true, "AVAL1")]
-        [InlineData("3.1", 300, 300, true, "ACAL1")]
-        [InlineData("3.1", 0, 0, false, "ACAL1")]
-        public void AnalogueValueAndAutoCalibrationFollowTheSoftwareVersion(string sw, int acal, int analogue, bool calibrated, string analogueCommand)
+        [InlineData("3.9", 300, 512, true, "AVAL1", "ACAL1")]
+        [InlineData("3.1", 300, 300, true, "ACAL", "ACAL")]
+        [InlineData("3.1", 0, 0, false, "ACAL", "ACAL")]
+        public void AnalogueValueAndAutoCalibrationFollowTheSoftwareVersion(string sw, int acal, int analogue, bool calibrated, string analogueCommand, string acalCommand)
         {
             LoggerStandIn device;
-            XiLogLogger logger = StandIn.Connected("ID => !ID=XiLog 1A1D,SN1234,2.5," + sw + ",20\nAVAL1 => !AVAL1=512\nACAL1 => !ACAL1=" + acal + "\n", out device);
+            XiLogLogger logger = StandIn.Connected("ID => !ID=XiLog 1A1D,SN1234,2.5," + sw + ",20\nAVAL1 => !AVAL1=512\n" + acalCommand + " => !" + acalCommand + "=" + acal + "\n", out device);
             Assert.Equal(analogue, logger.GetAnalogueValue(Master));
             Assert.Equal(calibrated, logger.SendAutoCalibration(Master));
             Assert.Equal(acal, logger.SetAutoCalibration(Master));
-            Assert.Equal(new[] { analogueCommand, "ACAL1", "ACAL1" }, device.Commands.GetRange(2, 3));
+            Assert.Equal(new[] { analogueCommand, acalCommand, acalCommand }, device.Commands.GetRange(2, 3));
         }
 
         [Fact]
