@@ -135,9 +135,6 @@ namespace Valmebex.Logger.XiLog.HW.Args
             return ChannelParameters.Join(fields);
         }
 
-
-
-
         #region ILoggerResponseEventArgs Members
 
         /// <summary>
@@ -150,13 +147,8 @@ namespace Valmebex.Logger.XiLog.HW.Args
             if (txtObj == null || txtObj.Parameters.Length == 0)
                 return false;
 
-            string[] p = txtObj.Parameters;
-            for (int i = 0; i < p.Length; i++)
+            ChannelParameters.ForEachSet(txtObj.Parameters, delegate(int i, string s)
             {
-                string s = p[i].Trim();
-                if (s.Length == 0)
-                    continue;
-
                 switch (i)
                 {
                     case 0: m_SensorType = (AnalogueSensorType.AnalogueType)ChannelParameters.ParseInt(s); break;
@@ -173,7 +165,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
                     case 8: m_SMSReportFlag = ChannelParameters.ParseInt(s) != 0; break;
                     case 9: m_ChannelDescriptionIndex = s; break;
                 }
-            }
+            });
             return true;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace Valmebex.Logger.XiLog.HW.Args
@@ -29,6 +30,18 @@ namespace Valmebex.Logger.XiLog.HW.Args
         public static string Join(string[] fields)
         {
             return string.Join("", fields).Length == 0 ? "" : string.Join(",", fields);
+        }
+
+        /// <summary>
+        /// Hands each field of a reply that is set (not empty) to setField, with its position.
+        /// </summary>
+        public static void ForEachSet(string[] fields, Action<int, string> setField)
+        {
+            for (int i = 0; i < fields.Length; i++)
+            {
+                string s = fields[i].Trim();
+                if (s.Length > 0) setField(i, s);
+            }
         }
 
         public static int ParseInt(string s)

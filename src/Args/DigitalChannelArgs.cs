@@ -117,10 +117,6 @@ namespace Valmebex.Logger.XiLog.HW.Args
             return strParameters.Length == 0 ? "" : "=" + strParameters;
         }
 
-
-
-
-
         #region ILoggerResponseEventArgs Members
 
         /// <summary>
@@ -133,13 +129,8 @@ namespace Valmebex.Logger.XiLog.HW.Args
             if (txtObj == null || txtObj.Parameters.Length == 0)
                 return false;
 
-            string[] p = txtObj.Parameters;
-            for (int i = 0; i < p.Length; i++)
+            ChannelParameters.ForEachSet(txtObj.Parameters, delegate(int i, string s)
             {
-                string s = p[i].Trim();
-                if (s.Length == 0)
-                    continue;
-
                 switch (i)
                 {
                     case 0: m_SensorType = ChannelParameters.ParseInt(s); break;
@@ -152,7 +143,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
                     case 7: m_ChannelDescription = s; break;
                     case 8: m_SMSReportFlag = ChannelParameters.ParseInt(s) != 0; break;
                 }
-            }
+            });
             return true;
         }
 
