@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using Valmebex.Logger.XiLog.HW.Properties;
+using Valmebex.Logger.XiLog.HW.Sensors;
 using Valmebex.StandIn;
 using Xunit;
 
@@ -100,6 +101,18 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             Assert.Equal(17, doc.SignalStrengthEx);
             Assert.Equal("SN1234", doc.SerialNumber);
             Assert.False(doc.IsDirty);
+        }
+
+        // With the internal-transducer build option the analogue sensor is the transducer of the
+        // reply's span (10), else the one of the reply's index (1).
+        [Theory]
+        [InlineData("0100", AnalogueSensors.Transducer_10Bar)]
+        [InlineData("0000", AnalogueSensors.Transducer_150mBar)]
+        public void UploadPicksTheAnalogueSensorByTheBuildOptions(string buildOptions, int sensor)
+        {
+            LoggerStandIn device;
+            XiLogLogger logger = StandIn.Connected(Replies + "RE=0040,2 => !RE=" + buildOptions + "\n", out device);
+            Assert.Equal(sensor, Uploaded(logger).AnalogueChannels[0].Sensor.Index);
         }
 
         [Fact]

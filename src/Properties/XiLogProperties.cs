@@ -925,7 +925,7 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 			SetLoggerInfo( m_LoggerInfo );
 			if( m_LoggerInfo != null )
 			{
-				LoggerTypeName			= m_LoggerInfo.LoggerDescription;
+				LoggerType				= logger.CurrentLoggerType;
 				LoadType();
 				// The device description replaces the name only while the name is still the
 				// placeholder that LoadType gives.
