@@ -390,9 +390,9 @@ namespace Valmebex.Logger.XiLog.HW
             string blankEventCommand = LoggerCmd.BlankLogger();
             if (SendCommand(blankEventCommand, XiLogLoggerCmdFlags.Blank)) 
             {
-                ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.Blank)).LastResponseEventArgs.Clone();
+                return ((BlankEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.Blank)).LastResponseEventArgs).Blanked;
             }
-            return true;
+            return false;
         }
 
         public string SerialNumber

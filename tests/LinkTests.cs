@@ -180,6 +180,13 @@ namespace Valmebex.Logger.XiLog.HW.Tests
         }
 
         [Fact]
+        public void BlankReportsALoggerThatIsNotBlanked()
+        {
+            LoggerStandIn device;
+            Assert.False(StandIn.Connected("BLANK => !BLANK=0\n", out device).BlankLogger());
+        }
+
+        [Fact]
         public void EEMemoryIsReadAndWrittenOnTheGivenBoard()
         {
             LoggerStandIn device;
