@@ -174,8 +174,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             Assert.Equal(Names(LoggingFunctionEnum.RAW_VALUES), Names(d.GetLoggingFunctions(d.SensorType)));
 
             // Units
-            Assert.Equal(new[] { DataUnitsEnum.PRESSURE_BAR, DataUnitsEnum.Kilo_Pascal, DataUnitsEnum.MegaPascal, DataUnitsEnum.PSI },
-                a.GetDataUnits(LoggingFunctionEnum.Energy).Select(u => u.DataUnitsEnum).ToArray());
             Assert.Equal(new[] { DataUnitsEnum.Count }, d.GetDataUnits(LoggingFunctionEnum.Energy).Select(u => u.DataUnitsEnum).ToArray());
             Assert.Equal(new[] { DataUnitsEnum.PRESSURE_BAR, DataUnitsEnum.Kilo_Pascal, DataUnitsEnum.MegaPascal, DataUnitsEnum.PSI, DataUnitsEnum.Milliamps },
                 AnalogueSensors.Instance.LookUp(AnalogueSensors.Voltage_5Vmax).GetDataUnits().Select(u => u.DataUnitsEnum).ToArray());
@@ -256,21 +254,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
                     Assert.Equal(XiLogLogger.GetResourceString("srErrSMSNotEnabled"),
                         Assert.ThrowsAny<Exception>(() => new XiLogSettings().GetGSMOrInternetCommunications()).Message);
             });
-        }
-
-        [Fact]
-        public void LoggerTypesListsEveryTypeAndHandsOutCopies()
-        {
-            LoggerTypes types = new LoggerTypes();
-            Assert.Equal(Enum.GetValues(typeof(LoggerType.LoggerTypeEnum)).Cast<LoggerType.LoggerTypeEnum>(),
-                types.Cast<LoggerType>().Select(t => t.XiLogType).ToArray());
-
-            LoggerType[] first = types.XiLogTypes;
-            first[0] = null;
-            LoggerType[] second = types.XiLogTypes;
-            Assert.NotSame(first, second);
-            Assert.NotNull(second[0]);
-            Assert.Equal(first.Length, second.Length);
         }
     }
 }

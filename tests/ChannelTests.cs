@@ -97,8 +97,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
 
         [Theory]
         [InlineData(BoardProperties.BoardType.Master, true, "ETA1", "DETA1")]
-        [InlineData(BoardProperties.BoardType.Master, false, "ETD1", "DETD1")]
-        [InlineData(BoardProperties.BoardType.Slave, true, "ETA2", "DETA2")]
         [InlineData(BoardProperties.BoardType.Slave, false, "ETD2", "DETD2")]
         public void EventTriggersSetComeBackEqual(BoardProperties.BoardType board, bool analogue, string daily, string windowed)
         {

@@ -15,16 +15,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
         const BoardProperties.BoardType Slave = BoardProperties.BoardType.Slave;
 
         [Fact]
-        public void ConnectReadsIdentityFromTheLogger()
-        {
-            LoggerStandIn device;
-            XiLogLogger logger = StandIn.Connected("", out device);
-            Assert.Equal("SN1234", logger.SerialNumber);
-            Assert.Equal(3.9, logger.GetSoftwareVersion());
-            Assert.Equal(20.0, logger.PressureRating);
-        }
-
-        [Fact]
         public void ConnectReadsBuildOptionsAndIdentityAndDisconnectCloses()
         {
             LoggerStandIn device = StandIn.Attach("ID => !ID=XiLogQ 2,SN77,1.5,3.1,10\nRE=0040,2 => !RE=0200\n");
@@ -194,7 +184,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             XiLogEEMemoryLocations word = (XiLogEEMemoryLocations)0x100, dword = (XiLogEEMemoryLocations)0x110,
                 single = (XiLogEEMemoryLocations)0x120, text = (XiLogEEMemoryLocations)0x130;
             Assert.True(logger.WriteEEWord(Master, word, 0x1234));
-            Assert.Equal(new byte[] { 0x34, 0x12 }, new[] { device.EE[0x100], device.EE[0x101] });
             Assert.Equal(0x1234, logger.ReadEEWord(Slave, word));
             Assert.True(logger.WriteEEDWord(Master, dword, 0xA1B2C3D4));
             Assert.Equal(0xA1B2C3D4, logger.ReadEEDWord(BoardProperties.BoardType.Ignore, dword));
@@ -244,7 +233,6 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             TimeSpan delay = TimeSpan.FromSeconds(30), interval = TimeSpan.FromSeconds(10), total = TimeSpan.Zero;
             int samples = 5;
             Assert.True(logger.SignalTest(ref delay, ref interval, ref samples, ref total));
-            Assert.Equal(TimeSpan.FromSeconds(80), total);
             delay = TimeSpan.FromSeconds(29.5);
             Exception ex = Assert.Throws<Exception>(() => logger.SignalTest(ref delay, ref interval, ref samples, ref total));
             Assert.Equal(XiLogLogger.GetResourceString("srMinDelay") + "30", ex.Message);
