@@ -18,7 +18,6 @@ namespace Valmebex.Logger.Text
     /// </summary>
     public class StringResponseEventArgs : TextLoggerResponseEventArgs, ILoggerResponseEventArgs
     {
-        public StringResponseEventArgs() : base(null) { }
         public StringResponseEventArgs(TextLoggerResponseEventArgs obj) : base(obj) { }
 
         public string Value { get; private set; }
@@ -79,7 +78,6 @@ namespace Valmebex.Logger.Text
     /// </summary>
     public class MemReadResponseEventArgs : TextLoggerResponseEventArgs, ILoggerResponseEventArgs
     {
-        public MemReadResponseEventArgs() : base(null) { }
         public MemReadResponseEventArgs(TextLoggerResponseEventArgs obj) : base(obj) { }
 
         public byte[] Buffer { get; private set; }
@@ -106,7 +104,6 @@ namespace Valmebex.Logger.Text
     /// </summary>
     public class MessageReceiveTimeResponseEventArgs : TextLoggerResponseEventArgs, ILoggerResponseEventArgs
     {
-        public MessageReceiveTimeResponseEventArgs() : base(null) { }
         public MessageReceiveTimeResponseEventArgs(TextLoggerResponseEventArgs obj) : base(obj) { }
 
         public TimeSpan ReceiveTime { get; private set; }

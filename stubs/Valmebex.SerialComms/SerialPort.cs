@@ -25,11 +25,6 @@ namespace Valmebex.SerialComms
     public class SerialSettings
     {
         public byte Port { get; set; }
-        public BaudRate BaudRate { get; set; }
-        public Parity Parity { get; set; }
-        public int DataBits { get; set; }
-        public StopBits StopBits { get; set; }
-        public FlowControl FlowControl { get; set; }
     }
 
     public class SerialPort
@@ -46,13 +41,11 @@ namespace Valmebex.SerialComms
         public string TerminationChars { get; set; }
         public bool ReadUntilTermination { get; set; }
 
+        /// <summary>
+        /// The stand-in has no line settings: nothing to set up.
+        /// </summary>
         public void SetUpConnection(BaudRate eBaudRate, Parity eParity, int iDataBits, StopBits eStopBits, FlowControl eFlowControl)
         {
-            m_Settings.BaudRate = eBaudRate;
-            m_Settings.Parity = eParity;
-            m_Settings.DataBits = iDataBits;
-            m_Settings.StopBits = eStopBits;
-            m_Settings.FlowControl = eFlowControl;
         }
 
         public bool IsConnected { get { return m_Device != null; } }
