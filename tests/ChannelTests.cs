@@ -78,6 +78,10 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             DigitalChannelArgs d = logger.GetDigitalChannelConfig(BoardProperties.BoardType.Master);
             Assert.Equal(new object[] { 0, 36, true, true, 2.5f, 0.5f, DataUnitsEnum.Count, "RAW_VALUES1", true },
                 new object[] { d.SensorType, d.SensorIndex, d.ExternalPower, d.VoltageDoubler, d.FCALA, d.FCALB, d.Units.DataUnitsEnum, d.ChannelDescription, d.SMSReportFlag });
+            // The reply's external power wins over the new sensor's default.
+            DigitalChannelProperties ch = new XiLogProperties("XiLog 1A1D").DigitalChannels[0];
+            ch.Setup(d);
+            Assert.True(ch.AuxPower);
 
             DigitalChannelArgs set = new DigitalChannelArgs();
             Assert.Empty(Sent(device, () => logger.SetDigitalChannelConfig(BoardProperties.BoardType.Slave, set)));

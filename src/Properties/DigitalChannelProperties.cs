@@ -122,8 +122,6 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 			LoggingFunction = LookupDescription(cfg.ChannelDescription);
 
 			DailyReports = cfg.SMSReportFlag;
-			AuxPower = cfg.ExternalPower;
-			VoltageDoubler = cfg.VoltageDoubler;
 
 			Units = cfg.Units;
 
@@ -132,6 +130,10 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 			// The looked-up sensor is replaced by one carrying the logger's type value, because
 			// the logger reports sensors as generic.
 			Sensor.SensorType = new DigitalSensorType((DigitalSensorType.DigitalType)cfg.SensorType);
+			// These come after the sensor because a new sensor brings its own defaults. The device
+			// values must win.
+			AuxPower = cfg.ExternalPower;
+			VoltageDoubler = cfg.VoltageDoubler;
 
 			// Pulse channels offer only raw values, so an unrecognised or empty description falls
 			// back to that.
