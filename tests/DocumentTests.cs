@@ -331,6 +331,9 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             doc.SetStandby("08:00,17:00,1111100");
             // About 0.96 mA on average from 13200 mAh: some 571 days.
             Assert.InRange(estimator.CalculateBatteryLife(doc).TotalDays, 568, 574);
+            // A window over midnight counts its own 15 hours: about 1.43 mA, some 384 days.
+            doc.SetStandby("17:00,08:00,1111100");
+            Assert.InRange(estimator.CalculateBatteryLife(doc).TotalDays, 381, 387);
         }
     }
 }

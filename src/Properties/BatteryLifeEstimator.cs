@@ -79,15 +79,15 @@ namespace Valmebex.Logger.XiLog.HW.Properties
             TimeSpan end = new TimeSpan(0, props.Standby.End.Hour, props.Standby.End.Minute, props.Standby.End.Second, 0);
             long numSecondsPerDay = 0;
 
-            // When the end time is not after the start, the absolute difference is used; equal
-            // times give zero standby seconds.
+            // When the end time is before the start, the window runs over midnight; equal times
+            // give zero standby seconds.
             if (start < end)
             {
                 numSecondsPerDay = (long)end.Subtract(start).TotalSeconds;
             }
-            else
+            else if (start > end)
             {
-                numSecondsPerDay = (long)start.Subtract(end).TotalSeconds;
+                numSecondsPerDay = (long)TimeSpan.FromDays(1).Subtract(start.Subtract(end)).TotalSeconds;
             }
 
             // The fraction of the week with standby, for example 5 weekdays gives 5/7 ≈ 0.714.
@@ -99,7 +99,7 @@ namespace Valmebex.Logger.XiLog.HW.Properties
             AverageBatteryCurrent += BatterySchedule * (numSecondsPerDay / (24.0f * 60.0f * 60.0f)) * (BatteryCurrentStandbyMode - BatteryCurrentOffMode);
 
             // Extra current while transmitting
-            AverageBatteryCurrent += ModemTransmitModeDutyCycle * (BatteryCurrentTransmitMode - BatteryCurrentStandbyMode - BatteryCurrentOffMode);
+            AverageBatteryCurrent += ModemTransmitModeDutyCycle * (BatteryCurrentTransmitMode - BatteryCurrentStandbyMode);
             
             // Battery life = battery pack capacity / battery cell average current use
             long numBatteryLifeSeconds = (long)((BatteryPackCapacity * 60.0f * 60.0f) / AverageBatteryCurrent);
