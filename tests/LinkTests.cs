@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using Valmebex.Logger;
 using Valmebex.Logger.Text;
@@ -75,6 +76,11 @@ namespace Valmebex.Logger.XiLog.HW.Tests
             Assert.Equal(12.1, v.AuxBattery);
             Assert.Equal(15, logger.GetSignalStrength());
             Assert.Equal(new[] { "RDA1", "RDA" }, device.Commands.GetRange(2, 2));
+            // The logger's decimal point reads the same under a comma locale.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(12.5, v.Flow); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         // A reply with one reading: its unit tells pressure from flow.

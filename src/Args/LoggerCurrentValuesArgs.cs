@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 using DalleRex.CommonData;
 using DalleRex.CommonLib;
@@ -183,7 +184,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 				}
 			}
 
-			strSrc = strSrc.Substring(idx + 1).Trim();
+			strSrc = strSrc.Substring(Math.Min(idx + 1, strSrc.Length)).Trim();
             
 			strSrc = strSrc.ToUpper();
 			// Lines 186–189 rewrite multi-word labels as single tokens so the later Split(' ')
@@ -460,7 +461,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 				string str = GetValueString(id);
 				if(str.Length > 0)
 				{
-					return double.Parse(str);
+					return double.Parse(str, CultureInfo.InvariantCulture);
 				}
 			}
 			catch
