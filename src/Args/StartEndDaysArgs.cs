@@ -84,7 +84,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 
 		public string EndAsString
 		{
-			get { return m_End.ToShortDateString(); }
+			get { return m_End.ToShortTimeString(); }
 		}
 		#endregion
 

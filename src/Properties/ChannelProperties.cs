@@ -326,8 +326,8 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 				int total = 0;
 
 				bool b = m_DirtyFlags.Contains(Flags.AUTO_CAL);
-				// The flag is removed only to count the others and is then put back, which raises
-				// PropertyChanged again.
+				object autoCal = m_DirtyFlags[Flags.AUTO_CAL];
+				// The flag is removed only to count the others and is then put back as it was.
 				m_DirtyFlags.Remove(Flags.AUTO_CAL);
 
 				total = (b) ? total + 1 : total;
@@ -335,7 +335,7 @@ namespace Valmebex.Logger.XiLog.HW.Properties
 
 				if (b)
 				{
-					SetDirty(Flags.AUTO_CAL, true);
+					m_DirtyFlags[Flags.AUTO_CAL] = autoCal;
 				}
 
 				if (this.m_Events.DailyEvents.IsDirty)

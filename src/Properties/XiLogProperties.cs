@@ -1119,11 +1119,15 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 			}
 			catch( Exception e )
 			{
-				// Upload failures are reported only through evtFailed; with no handler attached
-				// they are silently dropped.
+				// Upload failures are reported through evtFailed; with no handler attached the
+				// synchronous path hands them to its caller.
 				if( evtFailed != null )
 				{
 					evtFailed( e );
+				}
+				else if( !bDisconnect )
+				{
+					throw;
 				}
 			}
 			finally
@@ -1162,7 +1166,7 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 			foreach( ChannelProperties prpNext in Channels )
 			{
 				this.Step( GetResourceString( "srGettingDataFor" ) + prpNext.Text );
-				prpNext.Upload( logger );
+				if( upload ) prpNext.Upload( logger );
 			}
 		}
 
@@ -1514,10 +1518,10 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 			{
 				switch( c )
 				{
-					// Backspace, delete and the sign characters count as numeric so that key-press
-					// filters let editing keys through.
+					// Backspace, the delete character and the sign characters count as numeric so
+					// that key-press filters let editing keys through.
 					case (char)Keys.Back :
-					case (char)Keys.Delete :
+					case '\x7f' :
 					case '-' :
 					case '+' :
 						return true;
