@@ -30,18 +30,14 @@ namespace Valmebex.Logger.XiLog.HW
         /// </summary>
         private void AddResponse(XiLogLoggerCmdFlags flag, Delegate v)
         {
-            LoggerResponse res = (LoggerResponse)GetTextResponse(flag);
-            Delegate d = res.OnLoggerResponseReceivedHandler;
-            d = Delegate.Combine(d, v);
-            res.OnLoggerResponseReceivedHandler = d;
+            LoggerResponse res = GetTextResponse(flag);
+            res.OnLoggerResponseReceivedHandler = Delegate.Combine(res.OnLoggerResponseReceivedHandler, v);
         }
 
         private void RemoveResponse(XiLogLoggerCmdFlags flag, Delegate v)
         {
-            LoggerResponse res = (LoggerResponse)GetTextResponse(flag);
-            Delegate d = res.OnLoggerResponseReceivedHandler;
-            d = Delegate.Remove(d, v);
-            res.OnLoggerResponseReceivedHandler = d;
+            LoggerResponse res = GetTextResponse(flag);
+            res.OnLoggerResponseReceivedHandler = Delegate.Remove(res.OnLoggerResponseReceivedHandler, v);
         }
 
         public event AnalogueChannelArgsReceivedHandler CCAResponseReceived
@@ -352,7 +348,7 @@ namespace Valmebex.Logger.XiLog.HW
                 double pressureRating = 0.0;
                 if (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs != null)
                 {
-                    pressureRating = ((LoggerInformationResponseEventArgs)((LoggerResponse)GetTextResponse(TextLoggerCommandFlags.LoggerInformation)).LastResponseEventArgs).PressureRating;
+                    pressureRating = ((LoggerInformationResponseEventArgs)GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs).PressureRating;
                 }
                 else if (CommsType == CommsType.Serial) throw new LoggerDataNotYetRetrievedException();
                 return pressureRating;
@@ -366,7 +362,7 @@ namespace Valmebex.Logger.XiLog.HW
                 double hardwareVersion = 0.0;
                 if (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs != null)
                 {
-                    hardwareVersion = ((LoggerInformationResponseEventArgs)((LoggerResponse)GetTextResponse(TextLoggerCommandFlags.LoggerInformation)).LastResponseEventArgs).HardwareVersion;
+                    hardwareVersion = ((LoggerInformationResponseEventArgs)GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs).HardwareVersion;
                 }
                 else if (CommsType == CommsType.Serial) throw new LoggerDataNotYetRetrievedException();
                 return hardwareVersion;
@@ -378,7 +374,7 @@ namespace Valmebex.Logger.XiLog.HW
             double softwareVersion = 0.0;
             if (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs != null)
             {
-                softwareVersion = ((LoggerInformationResponseEventArgs)((LoggerResponse)GetTextResponse(TextLoggerCommandFlags.LoggerInformation)).LastResponseEventArgs).SoftwareVersion;
+                softwareVersion = ((LoggerInformationResponseEventArgs)GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs).SoftwareVersion;
             }
             else if (CommsType == CommsType.Serial) throw new LoggerDataNotYetRetrievedException();
             m_SWVersion.Version = softwareVersion;
@@ -390,7 +386,7 @@ namespace Valmebex.Logger.XiLog.HW
             string blankEventCommand = LoggerCmd.BlankLogger();
             if (SendCommand(blankEventCommand, XiLogLoggerCmdFlags.Blank)) 
             {
-                return ((BlankEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.Blank)).LastResponseEventArgs).Blanked;
+                return ((BlankEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.Blank).LastResponseEventArgs).Blanked;
             }
             return false;
         }
@@ -402,7 +398,7 @@ namespace Valmebex.Logger.XiLog.HW
                 string serialNumber = "";
                 if (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs != null)
                 {
-                    serialNumber = ((LoggerInformationResponseEventArgs)((LoggerResponse)GetTextResponse(TextLoggerCommandFlags.LoggerInformation)).LastResponseEventArgs).SerialNumber;
+                    serialNumber = ((LoggerInformationResponseEventArgs)GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs).SerialNumber;
                 }
                 else if (CommsType == CommsType.Serial) throw new LoggerDataNotYetRetrievedException();
                 return serialNumber;
@@ -503,7 +499,7 @@ namespace Valmebex.Logger.XiLog.HW
                 string loggerDescription = "";
                 if (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs != null)
                 {
-                    loggerDescription = ((LoggerInformationResponseEventArgs)((LoggerResponse)GetTextResponse(TextLoggerCommandFlags.LoggerInformation)).LastResponseEventArgs).LoggerDescription;
+                    loggerDescription = ((LoggerInformationResponseEventArgs)GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs).LoggerDescription;
                 }
                 else if (CommsType == CommsType.Serial) throw new LoggerDataNotYetRetrievedException();
                 return loggerDescription;
@@ -879,7 +875,7 @@ namespace Valmebex.Logger.XiLog.HW
 
             if (SendCommand(LoggerCmd.QueryBatteryFailVoltsCommand(), XiLogLoggerCmdFlags.BatteryFailVolts))
             {
-                BatteryFailVoltsResponseEventArgs args = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.BatteryFailVolts)).LastResponseEventArgs as BatteryFailVoltsResponseEventArgs;
+                BatteryFailVoltsResponseEventArgs args = GetXiLogResponse(XiLogLoggerCmdFlags.BatteryFailVolts).LastResponseEventArgs as BatteryFailVoltsResponseEventArgs;
                 dMainBatteryFailVolts = args.MainBatteryFailVoltage;
                 dAuxBatteryFailVolts = args.AuxBatteryFailVoltage;
                 success = true;
@@ -898,7 +894,7 @@ namespace Valmebex.Logger.XiLog.HW
             int counts = -1;
             if (SendCommand(LoggerCmd.QueryAuxBatteryCountsCommand(), XiLogLoggerCmdFlags.AuxBatteryCounts))
             {
-                counts = ((AnalogueCountsResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AuxBatteryCounts)).LastResponseEventArgs).Value;
+                counts = ((AnalogueCountsResponseEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.AuxBatteryCounts).LastResponseEventArgs).Value;
             }
             return counts;
         }
@@ -908,7 +904,7 @@ namespace Valmebex.Logger.XiLog.HW
             int counts = -1;
             if (SendCommand(LoggerCmd.QueryMainBatteryCountsCommand(), XiLogLoggerCmdFlags.MainBatteryCounts))
             {
-                counts = ((AnalogueCountsResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.MainBatteryCounts)).LastResponseEventArgs).Value;
+                counts = ((AnalogueCountsResponseEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.MainBatteryCounts).LastResponseEventArgs).Value;
             }
             return counts;
         }
@@ -1010,7 +1006,7 @@ namespace Valmebex.Logger.XiLog.HW
             int flowtotal = -1;
             if (SendCommand(LoggerCmd.QueryFlowTotalCommand(eDestinationBoard), XiLogLoggerCmdFlags.FlowTotal))
             {
-                flowtotal = ((FlowTotalResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.FlowTotal)).LastResponseEventArgs).FlowTotal;
+                flowtotal = ((FlowTotalResponseEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.FlowTotal).LastResponseEventArgs).FlowTotal;
             }
             return flowtotal;
         }
@@ -1032,7 +1028,7 @@ namespace Valmebex.Logger.XiLog.HW
                 
             if (SendCommand(cmd, XiLogLoggerCmdFlags.LoggerCurrentValues))
             {
-                args = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.LoggerCurrentValues)).LastResponseEventArgs.Clone() as LoggerCurrentValuesArgs;
+                args = GetXiLogResponse(XiLogLoggerCmdFlags.LoggerCurrentValues).LastResponseEventArgs.Clone() as LoggerCurrentValuesArgs;
             }
             // Off serial, an empty set of values is returned so callers never get null.
             if (!IsSerial)
@@ -1076,7 +1072,7 @@ namespace Valmebex.Logger.XiLog.HW
         {
             if (SendCommand(LoggerCmd.QueryMessageTransmitTimeCommand(), XiLogLoggerCmdFlags.MessageTransmitTime))
             {
-                MessageReceiveTimeResponseEventArgs args = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.MessageTransmitTime)).LastResponseEventArgs as MessageReceiveTimeResponseEventArgs;
+                MessageReceiveTimeResponseEventArgs args = GetXiLogResponse(XiLogLoggerCmdFlags.MessageTransmitTime).LastResponseEventArgs as MessageReceiveTimeResponseEventArgs;
                 tsTransmissionTime = args.ReceiveTime;
                 bEnabled = args.Enabled;
             }
@@ -1105,7 +1101,7 @@ namespace Valmebex.Logger.XiLog.HW
                 string cmd = LoggerCmd.GetQueryAnalogueValueCommand(board);
 
                 if (SendCommand(cmd, XiLogLoggerCmdFlags.AnalogueValue))
-                    counts = ((AnalogueCountsResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueValue)).LastResponseEventArgs).Value;
+                    counts = ((AnalogueCountsResponseEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueValue).LastResponseEventArgs).Value;
                 return counts;
             }
             else return SetAutoCalibration(board);
@@ -1150,7 +1146,7 @@ namespace Valmebex.Logger.XiLog.HW
             if (IsSoftwareVersion3Pt1OrEarlier) eBoardNum = BoardProperties.BoardType.Ignore;
 
             if (SendCommand(LoggerCmd.GetQueryAutoCalibrationCommand(eBoardNum), XiLogLoggerCmdFlags.AutoCalibration))
-                autoCalibration = ((AnalogueCountsResponseEventArgs)((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AutoCalibration)).LastResponseEventArgs).Value;
+                autoCalibration = ((AnalogueCountsResponseEventArgs)GetXiLogResponse(XiLogLoggerCmdFlags.AutoCalibration).LastResponseEventArgs).Value;
 
             return autoCalibration;
         }
@@ -1171,7 +1167,7 @@ namespace Valmebex.Logger.XiLog.HW
         {
             if (SendCommand(LoggerCmd.GetQueryAnalogueChannelConfigCommand(eBoardNum), XiLogLoggerCmdFlags.AnalogueChannelConfig))
             {
-                AnalogueChannelArgs args = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig)).LastResponseEventArgs as AnalogueChannelArgs;
+                AnalogueChannelArgs args = GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig).LastResponseEventArgs as AnalogueChannelArgs;
                 a_dblOffset = args.ZeroOffset;
                 a_dblPCAL = args.Sensitivity;
             }
@@ -1181,7 +1177,7 @@ namespace Valmebex.Logger.XiLog.HW
         {
             if (SendCommand(LoggerCmd.GetQueryAnalogueChannelConfigCommand(eBoardNum), XiLogLoggerCmdFlags.AnalogueChannelConfig))
             {
-                AnalogueChannelArgs args = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig)).LastResponseEventArgs as AnalogueChannelArgs;
+                AnalogueChannelArgs args = GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig).LastResponseEventArgs as AnalogueChannelArgs;
                 return args;
             }
             return null;
@@ -1192,7 +1188,7 @@ namespace Valmebex.Logger.XiLog.HW
             DigitalChannelArgs dca = null;
             if (SendCommand(LoggerCmd.QueryDigitalChannelConfigCommand(eDestinationBoard), XiLogLoggerCmdFlags.DigitalChannelConfig))
             {
-                dca = ((LoggerResponse)GetXiLogResponse(XiLogLoggerCmdFlags.DigitalChannelConfig)).LastResponseEventArgs.Clone() as DigitalChannelArgs;
+                dca = GetXiLogResponse(XiLogLoggerCmdFlags.DigitalChannelConfig).LastResponseEventArgs.Clone() as DigitalChannelArgs;
             }
             return dca;
         }
