@@ -1057,8 +1057,7 @@ namespace Valmebex.Logger.XiLog.HW
 
         public int GetSignalStrength()
         {
-            LoggerCurrentValuesArgs args = null;
-            args = ReadAllValues(BoardProperties.BoardType.Ignore) as LoggerCurrentValuesArgs;
+            LoggerCurrentValuesArgs args = ReadAllValues(BoardProperties.BoardType.Ignore);
 
             // A negative or missing signal strength is reported as 0.
             if (args != null && args.SignalStrength >= 0)

@@ -173,7 +173,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 			}
 			else if (arrayType == typeof(byte))
 			{
-				Array.Copy(sourceData, 0, (byte[]) destination, 0, (int) destination.Length);
+				Array.Copy(sourceData, 0, destination, 0, destination.Length);
 			}
 		}
 

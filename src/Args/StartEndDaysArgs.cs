@@ -15,7 +15,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 		/// <summary>
 		/// Ctor.
 		/// </summary>
-		public StartEndDaysArgs() : base((LoggerResponseEventArgs)null)
+		public StartEndDaysArgs() : base(null)
 		{
 			Init();
 		}

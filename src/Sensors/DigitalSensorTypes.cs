@@ -46,7 +46,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
             {
                 if (objType.SensorType == type)
                 {
-                    return (objType as DigitalSensorType);
+                    return objType;
                 }
             }
 
@@ -63,7 +63,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
             {
                 if (objType.Value() == type)
                 {
-                    return (objType as DigitalSensorType);
+                    return objType;
                 }
             }
 
@@ -80,7 +80,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
             {
                 if (objType.SensorType.ToString() == type)
                 {
-                    return (objType as DigitalSensorType);
+                    return objType;
                 }
             }
 
