@@ -771,8 +771,7 @@ namespace Valmebex.Logger.XiLog.HW
             // "05/03/12" becomes 5 March 2012. Fewer than three parts, or non-numeric parts,
             // throw.
             int year = int.Parse(s[2]) + 2000;
-            DateTime dt = new DateTime(year, int.Parse(s[1]), int.Parse(s[0]));
-            return dt;
+            return new DateTime(year, int.Parse(s[1]), int.Parse(s[0]));
         }
 
         public void CheckConnected()
@@ -1051,8 +1050,7 @@ namespace Valmebex.Logger.XiLog.HW
             {
                 throw new Exception( string.Format( "{0}{1}", GetResourceString( "srMinDelay" ), "30" ) );
             }
-            bool bResult = base.SignalTest( ref tsInitialDelay, ref tsSampleInterval, ref iMaxSamples, ref tsTotalTimeForTest );
-            return bResult;
+            return base.SignalTest( ref tsInitialDelay, ref tsSampleInterval, ref iMaxSamples, ref tsTotalTimeForTest );
         }
 
         public int GetSignalStrength()
@@ -1176,8 +1174,7 @@ namespace Valmebex.Logger.XiLog.HW
         {
             if (SendCommand(LoggerCmd.GetQueryAnalogueChannelConfigCommand(eBoardNum), XiLogLoggerCmdFlags.AnalogueChannelConfig))
             {
-                AnalogueChannelArgs args = GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig).LastResponseEventArgs as AnalogueChannelArgs;
-                return args;
+                return GetXiLogResponse(XiLogLoggerCmdFlags.AnalogueChannelConfig).LastResponseEventArgs as AnalogueChannelArgs;
             }
             return null;
         }
@@ -1199,8 +1196,7 @@ namespace Valmebex.Logger.XiLog.HW
             // sending.
             if (cmd.Length == 0) return true;
 
-            bool success = SendCommand(cmd, XiLogLoggerCmdFlags.AnalogueChannelConfig);
-            return success;
+            return SendCommand(cmd, XiLogLoggerCmdFlags.AnalogueChannelConfig);
         }
 
         public void SetDigitalChannelConfig(BoardProperties.BoardType eBoardNum, DigitalChannelArgs objDigitalChannelArgs)
@@ -1233,8 +1229,7 @@ namespace Valmebex.Logger.XiLog.HW
             LoggerInformationResponseEventArgs args = GetLoggerInformation();
             if (args != null)
             {
-                LoggerType lt = new LoggerType(args.LoggerDescription);
-                return lt;
+                return new LoggerType(args.LoggerDescription);
             }
             return null;
         }

@@ -194,8 +194,7 @@ namespace Valmebex.Logger.XiLog.HW
          int year = date.Year % 100;
          string Year = year.ToString("00");
          string _date = day + "/" + month + "/" + Year;
-         string strCommand = string.Format("{0}={1}", XC_GDP, _date);
-         return strCommand;
+         return string.Format("{0}={1}", XC_GDP, _date);
       }
 
       /// <summary>
@@ -210,8 +209,7 @@ namespace Valmebex.Logger.XiLog.HW
          // the suffix then lands before '=' as in "GDP1=05/03/24".
          string strDateParsed = a_objDateTime.ToString("dd/MM/yy", CultureInfo.InvariantCulture);
          string strCommand = string.Format("{0}={1}", XC_GDP, strDateParsed);
-         strCommand = AddDestinationBoardSuffix(strCommand, a_enboard);
-         return strCommand;
+         return AddDestinationBoardSuffix(strCommand, a_enboard);
       }
 
       public string GetRDR(BoardProperties.BoardType a_enboard, DateTime a_objdateTime, bool Pressure)
@@ -219,8 +217,7 @@ namespace Valmebex.Logger.XiLog.HW
          string _date = TextLoggerParameter(a_objdateTime, "dd/MM/yy");
          // Pressure selects the RDRP code, otherwise the flow code RDRF.
          string strCommand = string.Format("{0}={1}", Pressure ? XC_RDRP : XC_RDRF, _date);
-         strCommand = AddDestinationBoardSuffix(strCommand, a_enboard);
-         return strCommand;
+         return AddDestinationBoardSuffix(strCommand, a_enboard);
       }
 
       #endregion
@@ -340,9 +337,7 @@ namespace Valmebex.Logger.XiLog.HW
 
          // The suffix is inserted before the first '=', so board 1 gives "CCA1=..." whatever the
          // configuration holds.
-         string strCommand = AddDestinationBoardSuffix(string.Format("{0}={1}", XC_ANALOGUE_CHANNEL_CONFIG, strConfig), eDestinationBoard);
-
-         return strCommand;
+         return AddDestinationBoardSuffix(string.Format("{0}={1}", XC_ANALOGUE_CHANNEL_CONFIG, strConfig), eDestinationBoard);
       }
 
       public string SetDailyEventTrigger(BoardProperties.BoardType board, bool IsAnalogue, Triggers triggers)

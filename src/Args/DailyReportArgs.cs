@@ -106,8 +106,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 		{
 			get
 			{
-				int size = Marshal.SizeOf(m_DaysReadings);
-				return size;
+				return Marshal.SizeOf(m_DaysReadings);
 			}
 		}
 

@@ -279,8 +279,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 					ret[5] = "";
 					return ret;
 				}
-				Exception ex = new Exception("Not enough values returned from logger");
-				throw ex;
+				throw new Exception("Not enough values returned from logger");
 			}
 			if(!bPressure)
 			{

@@ -99,8 +99,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 		{
 			// Device format: a start of 08:00 and an end of 17:30 give "08:00,17:30," followed by
 			// the days mask.
-			string text = String.Format("{0},{1},{2}", Start.ToString("HH:mm"), End.ToString("HH:mm"), Days.Mask);
-			return text;
+			return String.Format("{0},{1},{2}", Start.ToString("HH:mm"), End.ToString("HH:mm"), Days.Mask);
 		}
 		#endregion
 
@@ -183,8 +182,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 			string[] ary = s.Split(':');
 			// A part without ':' or with a non-numeric hour or minute throws rather than being
 			// skipped.
-			DateTime dt = new DateTime(current.Year, current.Month, current.Day, int.Parse(ary[0]), int.Parse(ary[1]), 0, 0);
-			return dt;
+			return new DateTime(current.Year, current.Month, current.Day, int.Parse(ary[0]), int.Parse(ary[1]), 0, 0);
 		}
 
 		public void Copy(StartEndDaysArgs rhs)

@@ -50,14 +50,10 @@ namespace Valmebex.Logger.XiLog.HW.Args
             if (txtObj == null)
                 return false;
 
-            String s = "DETA";
-            // The literal is already upper case; the response is upper-cased to match, so the test
-            // ignores case.
-            s = s.ToUpper();
-
+            // The response is upper-cased, so the test ignores case.
             string response = txtObj.TextResponse;
             m_IsAnalogue = false;
-            if (response.ToUpper().IndexOf(s) != -1)
+            if (response.ToUpper().IndexOf("DETA") != -1)
                 m_IsAnalogue = true;
 
             m_Board = BoardProperties.GetBoardType(response);

@@ -1172,8 +1172,7 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 
 		public void LoadType( string type, bool ResetAll )
 		{
-			LoggerType ltType							= new LoggerType( type );
-			LoadType( ltType, ResetAll );
+			LoadType( new LoggerType( type ), ResetAll );
 		}
 		public void LoadType( LoggerType t, bool ResetAll )
 		{
@@ -1549,15 +1548,12 @@ namespace	Valmebex.Logger.XiLog.HW.Properties
 			// plus 1, so 3 days; with 2 channels that is 6 reports, which is exactly the maximum.
 			int totalDays					= (int)span.TotalDays+1;
 			int totalChannels				= channels.Length;
-			int totalReport					= totalDays*totalChannels;
-
-			return totalReport;
+			return totalDays*totalChannels;
 		}
 
 		public static bool IsPhoneNumber( char c )
 		{
-			char cNext						= c;
-			switch( cNext )
+			switch( c )
 			{
 				case '+' :
 					return true;

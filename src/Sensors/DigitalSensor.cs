@@ -180,9 +180,8 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
 		private float[] GetFCALS()
 		{
 			Hashtable        set = new Hashtable();
-			foreach (float val1 in m_fltFCAL)
+			foreach (float current in m_fltFCAL)
 			{
-				float current = val1;
 				// only add valid fcals
 				if (current != 0.0f)
 					set[current] = current;
