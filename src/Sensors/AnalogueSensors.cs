@@ -143,7 +143,7 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
         {
             // Loggers that report the retired index 25 are mapped to the 10 bar entry at index 0.
             if (index == AnalogueSensors.Transducer_10Bar2)  //10 Bar 2 no longer valid - use 10 Bar. Have to leave it here due to historic loggers
-                index = 0;
+                index = Transducer_10Bar;
 
             return base.LookUp(index);
         }
