@@ -751,16 +751,16 @@ namespace Valmebex.Logger.XiLog.HW
             return number;
         }
 
-        private static uint HextoUInt(string hex1)
+        private static uint HextoUInt(string hex)
         {
             // The parse allows hex digits only, so a sign or any non-hex character left after
             // stripping throws FormatException.
-            return uint.Parse(RemoveHex(hex1), System.Globalization.NumberStyles.AllowHexSpecifier);
+            return uint.Parse(RemoveHex(hex), System.Globalization.NumberStyles.AllowHexSpecifier);
         }
 
-        private static string UInttoHex(uint longval)
+        private static string UInttoHex(uint value)
         {
-            return longval.ToString("X");
+            return value.ToString("X");
         }
 
         private DateTime GetDate(string date)

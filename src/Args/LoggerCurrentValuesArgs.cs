@@ -187,7 +187,7 @@ namespace Valmebex.Logger.XiLog.HW.Args
 			strSrc = strSrc.Substring(Math.Min(idx + 1, strSrc.Length)).Trim();
             
 			strSrc = strSrc.ToUpper();
-			// Lines 186–189 rewrite multi-word labels as single tokens so the later Split(' ')
+			// These replacements rewrite multi-word labels as single tokens so the later Split(' ')
 			// keeps each reading in one piece. "SIGNAL STRENGTH" becomes GSM, so the "SIGNAL
 			// STRENGTH" key is never stored and SignalStrength falls back to GSM.
 			strSrc = strSrc.Replace("SIGNAL STRENGTH", M_GSM);

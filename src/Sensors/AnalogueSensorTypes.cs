@@ -103,10 +103,10 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
         /// </summary>
         public static AnalogueSensorType LookUp(AnalogueSensorType.AnalogueType type)
         {
-            var sensorType = new AnalogueSensorTypes();
-            for (int index = 0; index < sensorType.m_SensorsTypes.Count; index++)
+            var sensorTypes = new AnalogueSensorTypes();
+            for (int index = 0; index < sensorTypes.m_SensorsTypes.Count; index++)
             {
-                var e = (AnalogueSensorType) sensorType.m_SensorsTypes[index];
+                var e = (AnalogueSensorType) sensorTypes.m_SensorsTypes[index];
                 if (e.SensorType == type)
                 {
                     return e;
@@ -119,10 +119,10 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
 
         public static AnalogueSensorType LookUp(int type)
         {
-            var sensorType = new AnalogueSensorTypes();
-            for (int index = 0; index < sensorType.m_SensorsTypes.Count; index++)
+            var sensorTypes = new AnalogueSensorTypes();
+            for (int index = 0; index < sensorTypes.m_SensorsTypes.Count; index++)
             {
-                var e = (AnalogueSensorType) sensorType.m_SensorsTypes[index];
+                var e = (AnalogueSensorType) sensorTypes.m_SensorsTypes[index];
                 if (e.Value() == type)
                 {
                     return e;
@@ -139,10 +139,10 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
         /// </summary>
         public static AnalogueSensorType LookUp(string type)
         {
-            var sensorType = new AnalogueSensorTypes();
-            for (int index = 0; index < sensorType.m_SensorsTypes.Count; index++)
+            var sensorTypes = new AnalogueSensorTypes();
+            for (int index = 0; index < sensorTypes.m_SensorsTypes.Count; index++)
             {
-                var e = (AnalogueSensorType) sensorType.m_SensorsTypes[index];
+                var e = (AnalogueSensorType) sensorTypes.m_SensorsTypes[index];
                 if (e.SensorType.ToString() == type)
                 {
                     return e;

@@ -32,8 +32,8 @@ namespace Valmebex.Logger.XiLog.HW.Sensors
             for (int i = 0; i < sensors.Count; i++)
                 for (int j = i + 1; j < sensors.Count; j++)
                 {
-                    Sensor s = sensors[i] as Sensor; ;
-                    Sensor r = sensors[j] as Sensor; ;
+                    Sensor s = sensors[i] as Sensor;
+                    Sensor r = sensors[j] as Sensor;
 
                     if (s != null && r != null && string.Compare(s.Name, r.Name) > 0)
                     {
