@@ -1360,12 +1360,12 @@ namespace Valmebex.Logger.XiLog.HW
 
         public DailyReportArgs GetLogDataSerial(BoardProperties.BoardType board, DateTime dt)
         {
-            uint a = 0;
-            int p = 0;
+            uint address = 0;
+            int page = 0;
             string err ;
 
             // Get the start address of the day (get address on Daily Event Report
-            if ( !GetStartAddressGDP( board, dt, ref a, ref p ) )
+            if ( !GetStartAddressGDP( board, dt, ref address, ref page ) )
             {
                 err = String.Format( XiLogRes.GetResourceString( "srFailedToGetData" ), board.ToString(), dt.ToString() );
                 throw new Exception( err );
@@ -1388,10 +1388,10 @@ namespace Valmebex.Logger.XiLog.HW
                 // ReadMemory returns null when the send fails or the response is not a memory
                 // read. AddRange would then throw, so a failed read aborts the whole download
                 // rather than producing a short day.
-                byte[] buffer = ReadMemory(board, a, bytesinpacket, p);
+                byte[] buffer = ReadMemory(board, address, bytesinpacket, page);
                 results.AddRange(buffer);
 
-                a += (uint)bytesinpacket;
+                address += (uint)bytesinpacket;
                 // The rest counter is only ever decremented here, so it never exceeds bufferSize
                 // and this guard always holds. The loop ends when rest reaches zero or goes below
                 // it.
